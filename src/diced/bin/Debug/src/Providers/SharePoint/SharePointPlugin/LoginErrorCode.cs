@@ -1,0 +1,15 @@
+using System;
+
+namespace SharePointServices
+{
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.microsoft.com/sharepoint/soap/")]
+[System.SerializableAttribute()]
+public enum LoginErrorCode {
+	
+	NoError,
+	
+	NotInFormsAuthenticationMode,
+	
+	PasswordNotMatch,
+}
+}

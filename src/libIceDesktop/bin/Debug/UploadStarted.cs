@@ -1,0 +1,4 @@
+namespace Novell.IceDesktop
+{
+	public delegate void UpdateHandler (FileDownload download, int percentComplete);
+}

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using System.Runtime.InteropServices;
-using NDesk.DBus;
+using DBus;
 using org.freedesktop.DBus;
 
 namespace Novell.IceDesktop
@@ -133,7 +133,7 @@ namespace Novell.IceDesktop
 				Logger.Info("DICE daemon starting up");
 				
 				daemonApi = new DaemonApi();
-				bus.Register(daemonServiceName, daemonObjectPath, daemonApi);
+				bus.Register(daemonObjectPath, daemonApi);
 
 				if( (!String.IsNullOrEmpty(mainClass.options.Host)) &&
 				(!String.IsNullOrEmpty(mainClass.options.Username)) &&

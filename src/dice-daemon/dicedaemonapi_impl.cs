@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using org.freedesktop.DBus;
-using NDesk.DBus;
+using DBus;
 
 using Gnome.Vfs;
 
@@ -17,6 +17,11 @@ namespace Novell.IceDesktop
 		public void SignalAuthenticationNeeded (string host)
 		{
 			InternalSignalAuthenicationNeeded(host);
+		}
+
+		public void SignalFileDownloadComplete (string filePath)
+		{
+			InternalSignalFileDownloadComplete(filePath);
 		}
 	}
 
@@ -73,6 +78,12 @@ namespace Novell.IceDesktop
 		{
 			if (AuthenticationNeeded != null)
 				AuthenticationNeeded (host);
+		}
+
+		internal void InternalSignalFileDownloadComplete (string filePath)
+		{
+			if (FileDownloadCompleteEvent != null)
+				FileDownloadCompleteEvent (filePath);
 		}
 
 		///////////////////////////////////////////////////////////////

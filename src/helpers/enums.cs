@@ -14,4 +14,24 @@ namespace Novell.IceDesktop
 		ContentChanged,
 		ContentProcessed
 	}
+
+	public enum UpdateStatusType {
+		None = 0,
+		Created,
+		Updated,
+		Deleted
+	}
+
+	public enum FileLocalState {
+		NotPresent = 0,
+		Present
+	}
+
+	public enum Locked {
+		None = 0,
+		Locked,
+		Unlocked,
+		Relocked,
+		RemoteUpdate
+	}
 }

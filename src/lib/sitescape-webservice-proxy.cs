@@ -1385,4 +1385,180 @@ namespace TeamingWebServices {
             this.EndInvoke(asyncResult);
         }
     }
+    
+    // The model classes of the Teaming web service, SOAP-encoded
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class Timestamp {
+        public System.DateTime date;
+        public string principal;
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class AverageRating {
+        public double averageRating;
+        public long ratingCount;
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class Description {
+        public string text;
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class TeamBrief {
+        public long id;
+        public string title;
+        public string permaLink;
+        public Timestamp creation;
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class TeamCollection {
+        public string principalName;
+        public long principalId;
+        public TeamBrief[] teams;
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class PrincipalBrief {
+        public long id;
+        public long binderId;
+        public string name;
+        public string emailAddress;
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class PrincipalCollection {
+        public PrincipalBrief[] entries;
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class TeamMemberCollection {
+        public PrincipalBrief[] principals;
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class User {
+        public long id;
+        public long parentBinderId;
+        public string name;
+        public string firstName;
+        public string middleName;
+        public string lastName;
+        public string phone;
+        public string emailAddress;
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class FolderBrief {
+        public long id;
+        public string title;
+        public string permaLink;
+        public Timestamp creation;
+        public Timestamp modification;
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class FolderCollection {
+        public FolderBrief[] folders;
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class FolderEntryBrief {
+        public long id;
+        public long binderId;
+        public string definitionId;
+        public string title;
+        public string href;
+        public Timestamp creation;
+        public Timestamp modification;
+        public AverageRating averageRating;
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class FolderEntryCollection {
+        public FolderEntryBrief[] entries;
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class FolderEntry {
+        public long id;
+        public long parentBinderId;
+        public string title;
+        public string href;
+        public Timestamp creation;
+        public Timestamp modification;
+        public AverageRating averageRating;
+        public Description description;
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class Binder {
+        public long parentBinderId;
+        public string title;
+        public Timestamp creation;
+        public Timestamp modification;
+        public Description description;
+    }
+    
+    // Types that only appear in signatures
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class Subscription {
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class Group {
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class FunctionMembership {
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class TemplateCollection {
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class DefinitionCollection {
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class Principal {
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class Workflow {
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class TemplateBrief {
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class SubscriptionStyle {
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class Field {
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class Entry {
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class DefinitionBrief {
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class DefinableEntity {
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class BinderBrief {
+    }
+    
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://model.ws.remoting.team.sitescape.com")]
+    public class Attachment {
+    }
 }

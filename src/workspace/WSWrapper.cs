@@ -499,4 +499,17 @@ namespace Novell.IceDesktop
 			return instance;
 		}
 	}
+
+	internal enum FolderType
+	{
+		Personal,
+		Shared
+	}
+
+	// definition ids of the Teaming entries that WSWrapper adds
+	internal class BaseDefinition
+	{
+		internal static readonly string File = TeamingV11WorkspaceProvider.fileDefinition;
+		internal static readonly string Blog = "402883b90cc53079010cc539bf260002";
+	}
 }

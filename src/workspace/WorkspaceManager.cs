@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Db4objects.Db4o;
 using Db4objects.Db4o.Query;
 using Novell.IceDesktop;
@@ -111,6 +112,17 @@ namespace Novell.IceDesktop
 				throw new WorkspaceNotFoundException(workspace);
 
 			return targetWorkspace;
+		}
+
+		// every stored workspace, as GetFileInfoByPath gives it
+		public static IList<FileInfo> EnumerateWorkspaces()
+		{
+			List<FileInfo> workspaces = new List<FileInfo>();
+			foreach (DBWorkspace workspace in Store.GetInstance().DB.Query<DBWorkspace>())
+			{
+				workspaces.Add(FolderManager.GetFileInfoByPath(workspace.Name));
+			}
+			return workspaces;
 		}
 	}
 }

@@ -144,7 +144,7 @@ namespace Novell.IceDesktop
 				throw new ArgumentNullException("fileName");
 			}
 
-			FileInfo createdFileInfo = null;
+			FileInfo createdFileInfo = new FileInfo();
 
 			try
 			{
@@ -365,7 +365,7 @@ namespace Novell.IceDesktop
 			/* Create a file exemplar so we can retrieve the file based on its id */
 			DBFile exemplar = new DBFile();
 			exemplar._ID = fileid;
-			FileInfo retvalue = null;
+			FileInfo retvalue = new FileInfo();
 
 			try
 			{
@@ -423,7 +423,7 @@ namespace Novell.IceDesktop
 				throw new System.ArgumentNullException("objectPath");
 			}
 
-			FileInfo fileInfo = null;
+			FileInfo fileInfo = new FileInfo();
 			DBObject component = null;
 
 			try
@@ -531,7 +531,7 @@ namespace Novell.IceDesktop
 			}
 
 			/* Check if the path does not exist */
-			if (fileInfo == null)
+			if (fileInfo.ID == null)
 			{
 				throw new PathNotFoundException(objectPath);
 			}
@@ -548,7 +548,8 @@ namespace Novell.IceDesktop
 				throw new ArgumentNullException("filePath");
 			}
 
-			LockInfo lockInfo = null;
+			LockInfo lockInfo = new LockInfo();
+			bool lockInfoFound = false;
 
 			try
 			{
@@ -582,7 +583,7 @@ namespace Novell.IceDesktop
 					DBFile file = component as DBFile;
 					Logger.Debug("Lock information for file: {0}", filePath);
 
-					lockInfo = new LockInfo();
+					lockInfoFound = true;
 					if ((file._Locked == (int)Locked.None) ||
 						(file._Locked == (int)Locked.Unlocked))
 					{
@@ -610,7 +611,7 @@ namespace Novell.IceDesktop
 				throw e;
 			}
 
-			if (lockInfo == null)
+			if (!lockInfoFound)
 			{
 				throw new FileNotFoundException(filePath);
 			}
@@ -1044,6 +1045,96 @@ namespace Novell.IceDesktop
 				Logger.Error(e.StackTrace);
 				throw e;
 			}
+		}
+
+		// "/" lists the workspaces; a workspace or folder path lists the
+		// folders and files directly inside it
+		public static IList<FileInfo> EnumerateFileInfosByPath(string path)
+		{
+			if (string.IsNullOrEmpty(path) || path == "/")
+			{
+				return WorkspaceManager.EnumerateWorkspaces();
+			}
+
+			FileInfo parent = GetFileInfoByPath(path);
+			List<FileInfo> list = new List<FileInfo>();
+			Store store = Store.GetInstance();
+
+			IQuery query = store.DB.Query();
+			query.Constrain(typeof(DBFolder));
+			query.Descend("_ParentID").Constrain(parent.ID).Equal();
+			foreach (DBFolder folder in query.Execute())
+			{
+				list.Add(GetFileInfoByPath(path + "/" + folder.Name));
+			}
+
+			query = store.DB.Query();
+			query.Constrain(typeof(DBFile));
+			query.Descend("_ParentID").Constrain(parent.ID).Equal();
+			foreach (DBFile file in query.Execute())
+			{
+				if (file._UpdateStatus != (int)UpdateStatusType.Deleted)
+				{
+					FileInfo fileInfo = DBFileToFileInfo(file);
+					fileInfo.Path = path + "/" + file.Name;
+					list.Add(fileInfo);
+				}
+			}
+
+			return list;
+		}
+
+		public static IList<FileVersion> GetFileVersions(string fileID)
+		{
+			IQuery query = Store.GetInstance().DB.Query();
+			query.Constrain(typeof(DBFileVersion));
+			query.Descend("_ParentID").Constrain(fileID).Equal();
+
+			List<FileVersion> list = new List<FileVersion>();
+			foreach (DBFileVersion dbVersion in query.Execute())
+			{
+				FileVersion version = new FileVersion();
+				version.ID = dbVersion.ID;
+				version.FileID = dbVersion.ParentID;
+				version.VersionNumber = dbVersion.VersionNumber ?? string.Empty;
+				version.Comment = dbVersion.Comment ?? string.Empty;
+				version.ModifierID = dbVersion.ModifierID ?? string.Empty;
+				version.ModifiedTime = Utility.SecondsSinceUnixEpoch(dbVersion.ModifiedTime);
+				version.Size = dbVersion._Size;
+				version.Present = (dbVersion._Present == (int)FileLocalState.Present);
+				version.LocalPath = dbVersion.LocalPath;
+				list.Add(version);
+			}
+
+			return list;
+		}
+
+		public static IList<FileVersion> GetFileVersionsByPath(string filePath)
+		{
+			return GetFileVersions(GetFileInfoByPath(filePath).ID);
+		}
+
+		// the files of the workspace whose name holds the query, in any case
+		public static IList<FileInfo> QueryFilesByWorkspaceID(string workspaceID, string query)
+		{
+			DBWorkspace workspace = WorkspaceManager.GetWorkspaceByID(workspaceID);
+			IQuery fileQuery = Store.GetInstance().DB.Query();
+			fileQuery.Constrain(typeof(DBFile));
+			fileQuery.Descend("_WSID").Constrain(workspaceID).Equal();
+
+			List<FileInfo> list = new List<FileInfo>();
+			foreach (DBFile file in fileQuery.Execute())
+			{
+				if (file.Name.IndexOf(query, StringComparison.OrdinalIgnoreCase) >= 0
+					&& file._UpdateStatus != (int)UpdateStatusType.Deleted)
+				{
+					FileInfo fileInfo = DBFileToFileInfo(file);
+					fileInfo.Path = Utility.BuildPrefixedRelativePath(workspace, file) + "/" + file.Name;
+					list.Add(fileInfo);
+				}
+			}
+
+			return list;
 		}
 	}
 }

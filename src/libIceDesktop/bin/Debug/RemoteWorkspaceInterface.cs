@@ -15,7 +15,24 @@ public enum ProviderCapabilities
 	SupportsFolderDeletion = 8,
 	SupportsFileLocks = 16,
 	SupportsTasks = 1048576,
-	SupportsCalendaring = 1048576
+	SupportsCalendaring = 1048576,
+	CanAuthenticate = 32,
+	CanDownloadFile = 64,
+	CanUploadFile = 128
+}
+
+public class ProviderInformation
+{
+	public string ID;
+	public string Name;
+	public ProviderCapabilities Capabilities;
+
+	public ProviderInformation(string id, string name, ProviderCapabilities caps)
+	{
+		ID = id;
+		Name = name;
+		Capabilities = caps;
+	}
 }
 
 public interface RemoteWorkspaceInterface

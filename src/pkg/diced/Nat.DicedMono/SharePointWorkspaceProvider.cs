@@ -9,7 +9,7 @@ using System.Xml;
 using SharePoint;
 using SharePointServices;
 
-using NDesk.DBus;
+using DBus;
 
 using Evolution;
 
@@ -124,7 +124,7 @@ namespace Novell.IceDesktop
 				f._Locked = (int) DBFile.LockState.Locked;
 				f._LockToken = resource.LockToken;
 				f._LockOwner = resource.LockOwner;
-				f._LockTimeout = (int) resource.LockTimeout;
+				f._LockTimeout = resource.LockTimeout;
 			}
 			else
 			{

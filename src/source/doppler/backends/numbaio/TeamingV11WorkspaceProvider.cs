@@ -279,7 +279,7 @@ namespace Novell.IceDesktop
 										fileObject.Name;
 
 			string relativeRemotePath = string.Format("{0}{1}/{2}",
-				TeamingWorkspaceProvider.teamingDavPrefix.TrimEnd(new char[] {'/'}),
+				TeamingV11WorkspaceProvider.teamingDavPrefix.TrimEnd(new char[] {'/'}),
 				remoteFilePath, remoteFilename);
 
 			Logger.Debug("DeleteFile::relativeRemotePath: {0}", relativeRemotePath);
@@ -296,7 +296,7 @@ namespace Novell.IceDesktop
 			WebClient wc = new WebClient();
 
 			string webDavURL = string.Format("{0}/{1}/{2}/{3}", serverUrl,
-											TeamingWorkspaceProvider.teamingDavPrefix,
+											TeamingV11WorkspaceProvider.teamingDavPrefix,
 											fileDownload.RemotePath,
 											fileObject.RemoteFilename);
 			Uri uri = new Uri(webDavURL, false);
@@ -827,7 +827,7 @@ namespace Novell.IceDesktop
 			fileUpload.SignalStart();
 
 			string relativeRemotePath = string.Format("{0}{1}/{2}",
-				TeamingWorkspaceProvider.teamingDavPrefix,
+				TeamingV11WorkspaceProvider.teamingDavPrefix,
 				fileUpload.RemotePath.Trim(new char[] {'/'}), fileObject.RemoteFilename);
 
 			// need to get the correct content-type for this file

@@ -1,0 +1,1 @@
+namespace Dice.StandIn { public partial class Server { void HandleSoap(System.Net.HttpListenerContext c, UserEntry u, string p) { c.Response.StatusCode = 404; } void HandleVersionGet(System.Net.HttpListenerContext c, string p) {} void KeepVersion(string rel) {} } }

@@ -391,11 +391,7 @@ namespace Novell.IceDesktop
 						Utility.BuildPrefixedRelativePath(workspace, file), 
 						System.IO.Path.DirectorySeparatorChar,
 						file.Name),
-					String.Format(System.String.Format("{{0}}{{1}}{{2}}",
-						System.String.Empty),
-						filesDirPath, 
-						System.IO.Path.DirectorySeparatorChar,
-						file.ID),
+					file.LocalPath,
 					FileInfoType.File);
 
 				retvalue.AccessMask
@@ -549,6 +545,7 @@ namespace Novell.IceDesktop
 			}
 
 			LockInfo lockInfo = new LockInfo();
+			lockInfo.Owner = string.Empty;
 			bool lockInfoFound = false;
 
 			try
@@ -780,7 +777,7 @@ namespace Novell.IceDesktop
 					fileVersionQuery.Constrain(typeof(DBFile));
 					fileVersionQuery.Descend("_WSID").Constrain(
 						fileVersion.WorkspaceID).Equal().And(
-							fileVersionQuery.Descend("_ParentID").Constrain(
+							fileVersionQuery.Descend("_ID").Constrain(
 								fileVersion._ParentID).Equal());
 
 					result = fileVersionQuery.Execute();
@@ -997,9 +994,7 @@ namespace Novell.IceDesktop
 					throw new FileNotFoundException(fileName);
 				}
 
-				string fileLocalPath = localFilePath
-					+ Path.DirectorySeparatorChar
-					+ file._LocalID;
+				string fileLocalPath = file.LocalPath;
 				ulong file_size = 0;
 				FileStream in_file = null;
 

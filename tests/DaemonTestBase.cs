@@ -14,7 +14,7 @@ namespace Dice.Tests
 	// Starts build/dice.exe on the test's bus with a data folder of its own
 	public abstract class DaemonTestBase
 	{
-		protected static readonly string BuildDir = Path.GetDirectoryName(typeof(DaemonTestBase).Assembly.Location);
+		public static readonly string BuildDir = Path.GetDirectoryName(typeof(DaemonTestBase).Assembly.Location);
 		protected string DataHome;
 		protected Process DaemonProcess;
 		protected IDaemon Daemon;

@@ -78,7 +78,9 @@ namespace Dice.StandIn
 				sharePoint ? "SharePoint" : "Teaming", port);
 			while (true) {
 				HttpListenerContext context = listener.GetContext();
-				ThreadPool.QueueUserWorkItem(delegate { Handle(context); });
+				Thread handler = new Thread(delegate() { Handle(context); });
+				handler.IsBackground = true;
+				handler.Start();
 			}
 		}
 

@@ -72,7 +72,6 @@ namespace Dice.StandIn
 		{
 			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
-			listener.AuthenticationSchemes = AuthenticationSchemes.Basic;
 			listener.Start();
 			Console.WriteLine("Serving {0} as a {1} server on 127.0.0.1:{2}", root,
 				sharePoint ? "SharePoint" : "Teaming", port);
@@ -163,9 +162,14 @@ namespace Dice.StandIn
 		{
 			HttpListenerResponse response = context.Response;
 			try {
-				HttpListenerBasicIdentity identity = context.User.Identity as HttpListenerBasicIdentity;
+				// HTTP Basic: "login:password" in base 64
+				string authorization = context.Request.Headers["Authorization"] ?? string.Empty;
+				string[] credentials = authorization.StartsWith("Basic ") ? Encoding.UTF8.GetString(
+					Convert.FromBase64String(authorization.Substring(6))).Split(new char[] { ':' }, 2) : new string[0];
 				UserEntry user;
-				if (identity == null || !users.TryGetValue(identity.Name, out user) || user.Password != identity.Password) {
+				if (credentials.Length != 2 || !users.TryGetValue(credentials[0], out user) || user.Password != credentials[1]) {
+					context.Request.InputStream.CopyTo(Stream.Null);
+					response.KeepAlive = false;
 					response.StatusCode = 401;
 					response.AddHeader("WWW-Authenticate", "Basic realm=\"dice\"");
 					return;

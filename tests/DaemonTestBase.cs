@@ -64,7 +64,7 @@ namespace Dice.Tests
 				"--debug " + Path.Combine(BuildDir, "dice.exe") + " " + string.Join(" ", args));
 			info.UseShellExecute = false;
 			info.RedirectStandardError = true;
-			info.RedirectStandardOutput = true;
+			info.RedirectStandardOutput = false;
 			info.EnvironmentVariables["XDG_DATA_HOME"] = DataHome;
 			Process process = Process.Start(info);
 			process.ErrorDataReceived += delegate(object sender, DataReceivedEventArgs e) {
@@ -78,7 +78,7 @@ namespace Dice.Tests
 		}
 
 		protected static TextWriter Log = TextWriter.Synchronized(new StreamWriter(
-			Path.Combine(Environment.GetEnvironmentVariable("DICE_TEST_WORK") ?? Path.GetTempPath(), "daemon.log"), true));
+			Path.Combine(Environment.GetEnvironmentVariable("DICE_TEST_WORK") ?? Path.GetTempPath(), "daemon.log"), true) { AutoFlush = true });
 
 		// starts the daemon and waits until it answers Ping
 		protected void StartDaemon(params string[] args)

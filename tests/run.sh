@@ -10,7 +10,7 @@ export DBUS_SESSION_BUS_ADDRESS
 export DBUS_SYSTEM_BUS_ADDRESS="$DBUS_SESSION_BUS_ADDRESS"
 export XDG_DATA_HOME="$work/data"
 export DICE_TEST_WORK="$work"
-nunit-console -nologo -labels -result="$work/result.xml" build/dice-tests.dll
+nunit-console $NUNIT_ARGS -nologo -labels -result="$work/result.xml" build/dice-tests.dll
 status=$?
 total=$(grep -o '<test-results [^>]*' "$work/result.xml" | sed -n 's/.* total="\([0-9]*\)".*/\1/p')
 failures=$(grep -o '<test-results [^>]*' "$work/result.xml" | sed -n 's/.* failures="\([0-9]*\)".*/\1/p')

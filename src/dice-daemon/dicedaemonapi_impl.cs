@@ -443,7 +443,7 @@ namespace Novell.IceDesktop
 			RemoteWorkspaceInterface remoteWorkspace = session.Provider;
 
 			uint opErrors = 0;
-			Evolution.CalComponent newComponent = remoteWorkspace.ModifyCalendarItem(workspaceid, folderid, oldComp, newComp, ref opErrors);
+			Evolution.CalComponent newComponent = remoteWorkspace.ModifyCalendarItem(workspaceid, folderid, newComp, oldComp, ref opErrors);
 
 			CalComponentStatus status = new CalComponentStatus();
 

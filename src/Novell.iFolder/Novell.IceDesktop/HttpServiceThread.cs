@@ -18,9 +18,10 @@ namespace Novell.IceDesktop
 		{
 			try
 			{
-				httpListener = new HttpListener();
-				httpListener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
-				httpListener.Start();
+				HttpListener listener = new HttpListener();
+				listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
+				listener.Start();
+				httpListener = listener;
 				running = true;
 			}
 			catch (Exception e)

@@ -11,7 +11,6 @@ all: build/dice.exe build/dice-server.exe
 build/dice.exe: $(SOURCES)
 	mkdir -p build
 	$(MCS) -nowarn:0168,0169,0219,0414,0649,0618,0162,0105,0109,0252,0659,0660,0661 -debug -target:exe -out:$@ $(PKGS) $(REFS) $(SOURCES)
-	cp $$(pkg-config --variable=Libraries db4o dbus-sharp-2.0 dbus-sharp-glib-2.0 2>/dev/null) build/ 2>/dev/null || true
 
 build/dice-server.exe: $(SERVER_SOURCES) build/dice.exe
 	$(MCS) -debug -target:exe -out:$@ -r:build/dice.exe $(REFS) $(SERVER_SOURCES)

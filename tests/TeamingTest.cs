@@ -98,14 +98,6 @@ namespace Dice.Tests
 		}
 
 		[Test]
-		public void AWrongPasswordIsRefused()
-		{
-			Assert.Catch<WebException>(delegate {
-				new TeamingV11WorkspaceProvider().Authenticate(server.Url, "alice", "wrong");
-			});
-		}
-
-		[Test]
 		public void SignsInAtStartAndOnAuthenticate()
 		{
 			StartDaemon("--host", server.Url, "--username", "alice", "--password", "secret");

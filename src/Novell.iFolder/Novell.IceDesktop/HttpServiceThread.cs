@@ -143,8 +143,9 @@ namespace Novell.IceDesktop
 			{
 				if (dbEvent.GetType().Name == "DB" + kind + "ChangeEvent")
 				{
-					return string.Format("{0} changed from '{1}' to '{2}'", kind,
-						EventField(dbEvent, "_Old" + kind), EventField(dbEvent, "_New" + kind));
+					string newValue = EventField(dbEvent, "_New" + kind);
+					return string.Format("{0} changed from '{1}'", kind, EventField(dbEvent, "_Old" + kind))
+						+ ((newValue != null) ? string.Format(" to '{0}'", newValue) : string.Empty);
 				}
 			}
 

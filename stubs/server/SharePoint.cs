@@ -121,7 +121,7 @@ namespace Dice.StandIn
 					if (field.InnerText.Length > 0) fields[field.GetAttribute("Name")] = field.InnerText;
 				}
 				string cmd = method.GetAttribute("Cmd");
-				int id;
+				int id = 0;
 				string error = null;
 				if (cmd == "New") {
 					if (!fields.ContainsKey("EventDate")) {
@@ -143,14 +143,10 @@ namespace Dice.StandIn
 				else {
 					foreach (KeyValuePair<string, string> field in fields) list.Items[id][field.Key] = field.Value;
 				}
-				if (error == null && cmd != "Delete") {
-					id = (cmd == "New") ? list.LastID : int.Parse(fields["ID"]);
-					list.Changed[id] = ++list.ChangeNumber;
-				}
-
 				results.AppendFormat("<Result ID=\"{0},{1}\"><ErrorCode>{2}</ErrorCode>", method.GetAttribute("ID"), cmd, error ?? "0x00000000");
 				if (error == null && cmd != "Delete") {
-					results.Append(Row(cmd == "New" ? list.LastID : int.Parse(fields["ID"]), list.Items[cmd == "New" ? list.LastID : int.Parse(fields["ID"])]));
+					list.Changed[id] = ++list.ChangeNumber;
+					results.Append(Row(id, list.Items[id]));
 				}
 				results.Append("</Result>");
 				if (error != null && batch.GetAttribute("OnError") == "Return") break;

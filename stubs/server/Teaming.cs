@@ -93,6 +93,14 @@ namespace Dice.StandIn
 			return rel;
 		}
 
+		// every user: the team's members and the profile's principals alike
+		PrincipalBrief[] Principals()
+		{
+			List<PrincipalBrief> principals = new List<PrincipalBrief>();
+			foreach (UserEntry u in users.Values) principals.Add(Principal(u));
+			return principals.ToArray();
+		}
+
 		PrincipalBrief Principal(UserEntry u)
 		{
 			PrincipalBrief p = new PrincipalBrief();
@@ -138,15 +146,11 @@ namespace Dice.StandIn
 			case "binder_getTeamMembers":
 				BinderPath(call, "binderId");
 				TeamMemberCollection members = new TeamMemberCollection();
-				List<PrincipalBrief> principals = new List<PrincipalBrief>();
-				foreach (UserEntry u in users.Values) principals.Add(Principal(u));
-				members.principals = principals.ToArray();
+				members.principals = Principals();
 				return members;
 			case "profile_getPrincipals":
 				PrincipalCollection all = new PrincipalCollection();
-				List<PrincipalBrief> entries = new List<PrincipalBrief>();
-				foreach (UserEntry u in users.Values) entries.Add(Principal(u));
-				all.entries = entries.ToArray();
+				all.entries = Principals();
 				return all;
 			case "profile_getUser":
 				foreach (UserEntry u in users.Values) {

@@ -11,8 +11,11 @@ namespace Novell.IceDesktop
 
 		public static long SecondsSinceUnixEpoch(DateTime time)
 		{
-			if (time == DateTime.MinValue || time == DateTime.MaxValue) {
-				return (time == DateTime.MinValue) ? 0 : long.MaxValue;
+			if (time == DateTime.MinValue) {
+				return 0;
+			}
+			if (time == DateTime.MaxValue) {
+				return long.MaxValue;
 			}
 			return (long) (time.ToUniversalTime() - unixEpoch).TotalSeconds;
 		}

@@ -1,6 +1,10 @@
 using System;
+using System.IO;
+using System.Linq;
 
 using NUnit.Framework;
+
+using FileSystemInfo = Novell.IceDesktop.FileSystemInfo;
 
 namespace Dice.Tests
 {
@@ -15,6 +19,20 @@ namespace Dice.Tests
 
 			RunDice("--stop");
 			Assert.IsTrue(DaemonProcess.WaitForExit(10000), "the daemon did not exit");
+		}
+
+		[Test]
+		public void GivesTheSpaceOfTheCachesFileSystemAndTheServersHost()
+		{
+			File.WriteAllText(Path.Combine(ConfigPath, "preferences"), "/apps/dice/server=http://dice.example.com:8080/\n");
+			StartDaemon();
+			FileSystemInfo info = Daemon.GetFileSystemInformation("/");
+
+			DriveInfo drive = DriveInfo.GetDrives().Where(d => (ConfigPath + "/").StartsWith(d.Name.TrimEnd('/') + "/"))
+				.OrderBy(d => d.Name.Length).Last();
+			Assert.AreEqual(drive.TotalSize, info.TotalSpace);
+			Assert.AreEqual(drive.AvailableFreeSpace, info.AvailableSpace, 64 << 20);
+			Assert.AreEqual("dice.example.com", info.Label);
 		}
 	}
 }

@@ -55,6 +55,7 @@ namespace Dice.Tests
 
 			IList<DBUser> users = provider.GetUsers(10);
 			Assert.AreEqual(2, users.Count);
+			Assert.AreEqual(users[1].ID, sites[0]._Members[1], "a site's members are its users");
 			Assert.AreEqual("alice", provider.GetCurrentUser().Username);
 			Assert.AreEqual("Smith", provider.GetCurrentUser()._Lastname);
 

@@ -98,6 +98,30 @@ namespace Dice.Tests
 		}
 
 		[Test]
+		public void GivesTheSignedInUserAndTheTeamsMembers()
+		{
+			StartDaemon("--host", server.Url, "--username", "alice", "--password", "secret");
+			User alice = new User();
+			WaitFor(delegate {
+				try {
+					alice = Daemon.GetCurrentUser();
+					return true;
+				}
+				catch {
+					return false;
+				}
+			}, "the users to be stored");
+			Assert.AreEqual("alice@example.com", alice.Email);
+			Assert.AreEqual("555-1234", alice.Phone);
+
+			User[] members = Daemon.GetUsers(Daemon.EnumerateWorkspaces()[0].ID);
+			Assert.AreEqual(2, members.Length);
+			User bob = Array.Find(members, delegate(User u) { return u.Username == "bob"; });
+			Assert.AreEqual("Bob Jones", Daemon.GetUser(bob.ID).Fullname);
+			StringAssert.Contains("UserNotFoundException", Assert.Catch(delegate { Daemon.GetUser("999"); }).Message);
+		}
+
+		[Test]
 		public void SignsInAtStartAndOnAuthenticate()
 		{
 			StartDaemon("--host", server.Url, "--username", "alice", "--password", "secret");

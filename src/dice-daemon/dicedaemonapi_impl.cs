@@ -192,13 +192,16 @@ namespace Novell.IceDesktop
 		{
 			FileSystemInfo fsInfo = new FileSystemInfo();
 			
-			// total and avail are in bytes
+			// total and avail are in bytes, of the file system that holds the local cache
 			fsInfo.Attributes = FileSystemAttributes.Writeable;
-			// just fake it for now
-			fsInfo.AvailableSpace = 1500000000L;
-			fsInfo.TotalSpace = 40000000000L;
+			DriveInfo cacheDrive = null;
+			foreach (DriveInfo drive in DriveInfo.GetDrives())
+				if ((Store.GetInstance().ConfigurationPath + "/").StartsWith(drive.Name.TrimEnd('/') + "/") && (cacheDrive == null || drive.Name.Length > cacheDrive.Name.Length))
+					cacheDrive = drive;
+			fsInfo.AvailableSpace = cacheDrive.AvailableFreeSpace;
+			fsInfo.TotalSpace = cacheDrive.TotalSize;
 
-			fsInfo.Label = "samplehost";
+			fsInfo.Label = new Uri(GetServerName()).Host;
 
 			return fsInfo;
 		}
@@ -398,10 +401,21 @@ namespace Novell.IceDesktop
 			return list.ToArray();
 		}
 		
-		// Will one day return the current user, if one logged in
+		static User ToUser(DBUser dbUser)
+		{
+			User user = new User();
+			user.ID = dbUser.ID ?? string.Empty;
+			user.Username = dbUser.Username ?? string.Empty;
+			user.Fullname = dbUser.Fullname ?? string.Empty;
+			user.Email = dbUser.Email ?? string.Empty;
+			user.Phone = dbUser.PrimaryPhone ?? string.Empty;
+			return user;
+		}
+
+		// Returns the current user, if one logged in
 		public User GetCurrentUser()
 		{
-			throw new UserNotFoundException();
+			return ToUser(UserManager.GetUserByName(SessionManager.GetDefaultSession().Credentials.UserName));
 		}
 
 		// Given a User ID, return the user
@@ -412,7 +426,7 @@ namespace Novell.IceDesktop
 				throw new ArgumentNullException ("userID");
 			}
 
-			throw new UserNotFoundException(userID);
+			return ToUser(UserManager.GetUserByID(userID));
 		}
 		
 		// Given a team, return a list of users for that team
@@ -424,6 +438,15 @@ namespace Novell.IceDesktop
 			}
 
 			List<User> list = new List<User>();
+			foreach (string memberID in WorkspaceManager.GetWorkspaceByID(teamID)._Members)
+			{
+				try {
+					list.Add(ToUser(UserManager.GetUserByID(memberID)));
+				}
+				catch (UserNotFoundException) {
+					// not stored by the sync yet
+				}
+			}
 
 			if (list.Count == 0)
 			{

@@ -40,6 +40,10 @@ namespace Novell.IceDesktop
 					ws._PermaLink = resources[i].HRef;
 					ws._CreationTime = resources[i].CreationTime;
 					ws._ModifiedTime = resources[i].ModifiedTime;
+					foreach (DBUser user in GetUsers(Int32.MaxValue))
+					{
+						ws._Members.Add(user.ID);
+					}
 
 					workspaceCache[id] = ws;
 					workspaces.Add(ws);

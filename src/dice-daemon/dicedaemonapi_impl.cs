@@ -194,9 +194,10 @@ namespace Novell.IceDesktop
 			
 			// total and avail are in bytes, of the file system that holds the local cache
 			fsInfo.Attributes = FileSystemAttributes.Writeable;
+			string cachePath = Store.GetInstance().ConfigurationPath + "/";
 			DriveInfo cacheDrive = null;
 			foreach (DriveInfo drive in DriveInfo.GetDrives())
-				if ((Store.GetInstance().ConfigurationPath + "/").StartsWith(drive.Name.TrimEnd('/') + "/") && (cacheDrive == null || drive.Name.Length > cacheDrive.Name.Length))
+				if (cachePath.StartsWith(drive.Name.TrimEnd('/') + "/") && (cacheDrive == null || drive.Name.Length > cacheDrive.Name.Length))
 					cacheDrive = drive;
 			fsInfo.AvailableSpace = cacheDrive.AvailableFreeSpace;
 			fsInfo.TotalSpace = cacheDrive.TotalSize;

@@ -27,6 +27,8 @@ namespace Novell.IceDesktop
 			// resource[0] is the site directory itself
 			if(httpStatus == HttpStatusCode.OK && resources != null)
 			{
+				// a site's members are the site's users
+				IList<DBUser> siteUsers = GetUsers(Int32.MaxValue);
 				for(int i = 1; i < resources.Length; i++)
 				{
 					if(!resources[i].IsCollection)
@@ -40,7 +42,7 @@ namespace Novell.IceDesktop
 					ws._PermaLink = resources[i].HRef;
 					ws._CreationTime = resources[i].CreationTime;
 					ws._ModifiedTime = resources[i].ModifiedTime;
-					foreach (DBUser user in GetUsers(Int32.MaxValue))
+					foreach (DBUser user in siteUsers)
 					{
 						ws._Members.Add(user.ID);
 					}

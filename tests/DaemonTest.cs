@@ -1,8 +1,12 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 
+using Db4objects.Db4o;
 using NUnit.Framework;
+
+using Novell.IceDesktop;
 
 using FileSystemInfo = Novell.IceDesktop.FileSystemInfo;
 
@@ -19,6 +23,41 @@ namespace Dice.Tests
 
 			RunDice("--stop");
 			Assert.IsTrue(DaemonProcess.WaitForExit(10000), "the daemon did not exit");
+		}
+
+		[Test]
+		public void DoesNotRunOnADatabaseItCannotOpen()
+		{
+			IObjectContainer held = Db4oFactory.OpenFile(Path.Combine(ConfigPath, "dice.yap"));
+			try {
+				DaemonProcess = RunDice();
+				Assert.IsTrue(DaemonProcess.WaitForExit(20000), "the daemon ran on a locked database");
+				Assert.AreNotEqual(0, DaemonProcess.ExitCode);
+			}
+			finally {
+				held.Close();
+			}
+		}
+
+		[Test]
+		public void OpensAFolderInTheFileManagerAndReadsItsErrors()
+		{
+			// a file manager that writes more to its error stream than a pipe holds
+			string bin = Path.Combine(DataHome, "bin");
+			string done = Path.Combine(DataHome, "done");
+			Directory.CreateDirectory(bin);
+			File.WriteAllText(Path.Combine(bin, "nautilus"),
+				"#!/bin/sh\nhead -c 200000 /dev/zero | tr '\\0' x >&2\necho \"$1\" > " + done + "\n");
+			Process.Start("chmod", "+x " + Path.Combine(bin, "nautilus")).WaitForExit();
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+			try {
+				new GnomeDav("dav://127.0.0.1/a b").Show();
+			}
+			finally {
+				Environment.SetEnvironmentVariable("PATH", path);
+			}
+			WaitFor(delegate { return File.Exists(done) && File.ReadAllText(done) == "dav://127.0.0.1/a b\n"; }, "the file manager to finish");
 		}
 
 		[Test]

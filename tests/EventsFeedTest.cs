@@ -18,9 +18,19 @@ namespace Dice.Tests
 			DBFolder folder = new DBFolder();
 			folder._ID = "f1"; folder._WSID = "ws1"; folder._ParentID = "ws1"; folder._Name = "docs";
 			Seed(ws, folder);
-			StartDaemon();
+			// a zone off UTC, where local and UTC file times differ
+			string zone = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("TZ", "America/New_York");
+			try {
+				StartDaemon();
+			}
+			finally {
+				Environment.SetEnvironmentVariable("TZ", zone);
+			}
 
 			File.WriteAllText(Daemon.CreateLocalFile("/ws/docs/a<b>.txt").LocalPath, "content");
+			Daemon.UpdateLocalFile("/ws/docs/a<b>.txt");
+			Daemon.GetFileByPath("/ws/docs/a<b>.txt");
 			Daemon.UpdateLocalFile("/ws/docs/a<b>.txt");
 			Daemon.DeleteLocalFile("/ws/docs/a<b>.txt");
 

@@ -89,7 +89,11 @@ namespace Dice.Tests
 		[Test]
 		public void GetsFilesByIdAndPathWithTheirLocalCopy()
 		{
+			DBFolder inner = new DBFolder();
+			inner._ID = "f3"; inner._WSID = "ws1"; inner._ParentID = "f1"; inner._Name = "docs";
+			Seed(inner);
 			StartDaemon();
+			Assert.AreEqual("f3", Daemon.GetFileByPath("/ws/docs/docs").ID, "a folder named as its parent");
 			FileInfo byId = Daemon.GetFileById("file1");
 			Assert.AreEqual("current", File.ReadAllText(byId.LocalPath));
 			Assert.AreEqual("/ws/docs/Report.txt", byId.Path);
@@ -111,6 +115,7 @@ namespace Dice.Tests
 		{
 			StartDaemon();
 			FileInfo created = Daemon.CreateLocalFile("/ws/docs/new.txt");
+			AssertDBusError("FileNotFoundException", delegate { Daemon.UpdateLocalFile("/ws/docs/new.txt"); });
 			File.WriteAllText(created.LocalPath, "twelve bytes");
 			Daemon.UpdateLocalFile("/ws/docs/new.txt");
 			FileInfo updated = Daemon.GetFileByPath("/ws/docs/new.txt");
@@ -121,6 +126,8 @@ namespace Dice.Tests
 			Daemon.DeleteLocalFile("/ws/docs/new.txt");
 			Assert.IsFalse(File.Exists(created.LocalPath));
 			Assert.AreEqual(2, Daemon.EnumerateFiles("/ws/docs").Length);
+			FileInfo again = Daemon.CreateLocalFile("/ws/docs/new.txt");
+			Assert.AreEqual(again.ID, Daemon.GetFileByPath("/ws/docs/new.txt").ID);
 		}
 
 		[Test]

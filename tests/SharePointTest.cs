@@ -46,6 +46,27 @@ namespace Dice.Tests
 		}
 
 		[Test]
+		public void AbortsAnUploadThatFails()
+		{
+			DBFile upload = new DBFile();
+			upload._Name = upload._RemoteFilename = "taken.txt";
+			upload._LocalID = Guid.NewGuid().ToString();
+			string outcome = null;
+			FileDownload transfer = new FileDownload("/Team/Docs", upload.LocalPath);
+			transfer.Completed += delegate { outcome = "completed"; };
+			transfer.Aborted += delegate { outcome = "aborted"; };
+			Assert.Catch(delegate { provider.UploadFile(upload, transfer); }, "no local file");
+			Assert.AreEqual("aborted", outcome);
+
+			outcome = null;
+			Directory.CreateDirectory(Path.GetDirectoryName(upload.LocalPath));
+			File.WriteAllText(upload.LocalPath, "mine");
+			Directory.CreateDirectory(Path.Combine(server.Root, "Team/Docs/taken.txt"));
+			Assert.Catch(delegate { provider.UploadFile(upload, transfer); }, "a folder of that name is on the server");
+			Assert.AreEqual("aborted", outcome);
+		}
+
+		[Test]
 		public void ListsSitesUsersVersionsAndCalendars()
 		{
 			IList<DBWorkspace> sites = provider.GetWorkspaces();

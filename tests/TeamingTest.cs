@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 
 using NUnit.Framework;
 
@@ -95,6 +98,56 @@ namespace Dice.Tests
 
 			provider.DeleteFile(upload, "/DICE/Docs/Sub");
 			Assert.IsFalse(File.Exists(Path.Combine(server.Root, "DICE/Docs/Sub/new.txt")));
+
+			Directory.CreateDirectory(Path.Combine(server.Root, "DICE/Docs/Sub/new.txt"));
+			Assert.Catch(delegate { provider.UploadFile(upload, new FileDownload("/DICE/Docs/Sub", upload.LocalPath)); },
+				"a folder of that name is on the server");
+		}
+
+		[Test]
+		public void KeepsTheServersBasePathInWebDavPaths()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			string root = "http://127.0.0.1:" + ((IPEndPoint) probe.LocalEndpoint).Port;
+			probe.Stop();
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add(root + "/");
+			listener.Start();
+			List<string> requests = new List<string>();
+			// answers each request with a one-file multistatus whose href is an absolute path
+			new Thread(delegate() {
+				try {
+					while (true) {
+						HttpListenerContext context = listener.GetContext();
+						requests.Add(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath);
+						context.Request.InputStream.CopyTo(Stream.Null);
+						byte[] body = Encoding.UTF8.GetBytes("<D:multistatus xmlns:D=\"DAV:\"><D:response><D:href>/base/docs/a.txt</D:href></D:response></D:multistatus>");
+						context.Response.StatusCode = (context.Request.HttpMethod == "PROPFIND") ? 207 : 201;
+						context.Response.OutputStream.Write(body, 0, body.Length);
+						context.Response.Close();
+					}
+				}
+				catch (Exception) {
+					// the listener was closed
+				}
+			}) { IsBackground = true }.Start();
+
+			try {
+				DavProtocol dav = new DavProtocol(root + "/base", "alice", "secret");
+				DavResource[] resources;
+				dav.PropFindOnCollection("/docs/", 1, false, null, out resources);
+				Assert.AreEqual(root + "/base/docs/a.txt", resources[0].HRef);
+
+				string local = server.Put("../b.txt", "b");
+				dav.UploadFile(true, "/docs/new/b.txt", local, "text/plain");
+				CollectionAssert.Contains(requests, "MKCOL /base/docs/new/");
+				CollectionAssert.Contains(requests, "PUT /base/docs/new/b.txt");
+				Assert.IsFalse(requests.Exists(delegate(string r) { return r.Contains("/base/base"); }), string.Join(", ", requests.ToArray()));
+			}
+			finally {
+				listener.Close();
+			}
 		}
 
 		[Test]
@@ -138,7 +191,7 @@ namespace Dice.Tests
 		[Test]
 		public void WithoutASessionAuthenticationIsAskedFor()
 		{
-			StartDaemon();
+			StartDaemon("--host", server.Url, "--username", "alice", "--password", "wrong");
 			string asked = null;
 			Daemon.AuthenticationNeeded += delegate(string host) { asked = host; };
 			StringAssert.Contains("NotAuthenticatedException",

@@ -92,6 +92,7 @@ namespace Novell.IceDesktop
 				if (observer != null) {
 					observer.Close();
 				}
+				throw;
 			}
 		}
 		

@@ -139,10 +139,15 @@ namespace Novell.IceDesktop
 				(!String.IsNullOrEmpty(mainClass.options.Username)) &&
 				(mainClass.options.Password != null)) {
 					
-					SessionManager.CreateAndAuthenticateSession(true,
-								mainClass.options.Host,
-								mainClass.options.Username,
-								mainClass.options.Password);
+					try {
+						SessionManager.CreateAndAuthenticateSession(true,
+									mainClass.options.Host,
+									mainClass.options.Username,
+									mainClass.options.Password);
+					}
+					catch(Exception e) {
+						Logger.Error(e.Message);
+					}
 				}
 
 				bgWorker = BackgroundWorker.GetInstance();

@@ -170,8 +170,11 @@ namespace Novell.IceDesktop
 		{
 			string hostUrl = serverUrl.TrimEnd('/');
 			string hostSearchUrl = hostUrl;
-			if (serverUrl.ToLower ().LastIndexOf (webServicePath.ToLower ()) < 1) {
+			int servicePathIndex = serverUrl.ToLower ().LastIndexOf (webServicePath.ToLower ());
+			if (servicePathIndex < 1) {
 				hostUrl += webServicePath;
+			} else {
+				hostSearchUrl = serverUrl.Substring (0, servicePathIndex);
 			}
 			if (serverUrl.ToLower ().LastIndexOf (searchWebServicePath.ToLower ()) < 1) {
 				hostSearchUrl += searchWebServicePath;

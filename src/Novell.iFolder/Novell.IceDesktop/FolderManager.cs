@@ -19,7 +19,8 @@ namespace Novell.IceDesktop
 			query.Constrain(typeof(DBFile));
 			query.Descend("_ParentID").Constrain(parentid).Equal().And(
 				query.Descend("_WSID").Constrain(wsid).Equal()).And(
-				query.Descend("_Name").Constrain(filename).Equal());
+				query.Descend("_Name").Constrain(filename).Equal()).And(
+				query.Descend("_UpdateStatus").Constrain((int)UpdateStatusType.Deleted).Not());
 
 			Db4objects.Db4o.IObjectSet result = query.Execute();
 			if ((result != null) && (result.Count > 0))
@@ -70,7 +71,8 @@ namespace Novell.IceDesktop
 			query.Constrain(typeof(DBFile));
 			query.Descend("_ParentID").Constrain(parentid).Equal().And(
 				query.Descend("_WSID").Constrain(wsid).Equal()).And(
-				query.Descend("_Name").Constrain(filename).Equal());
+				query.Descend("_Name").Constrain(filename).Equal()).And(
+				query.Descend("_UpdateStatus").Constrain((int)UpdateStatusType.Deleted).Not());
 
 			Db4objects.Db4o.IObjectSet result = query.Execute();
 			if ((result != null) && (result.Count > 0))
@@ -89,7 +91,8 @@ namespace Novell.IceDesktop
 			/* Check if this is a folder */
 			IQuery query = Store.GetInstance().DB.Query();
 			query.Constrain(typeof(DBFolder));
-			query.Descend("_WSID").Constrain(workspaceid).Equal().And(
+			query.Descend("_ParentID").Constrain(parentid).Equal().And(
+				query.Descend("_WSID").Constrain(workspaceid).Equal()).And(
 				query.Descend("_Name").Constrain(component).Equal());
 
 			Db4objects.Db4o.IObjectSet folders = query.Execute();
@@ -103,7 +106,8 @@ namespace Novell.IceDesktop
 			query.Constrain(typeof(DBFile));
 			query.Descend("_ParentID").Constrain(parentid).Equal().And(
 				query.Descend("_WSID").Constrain(workspaceid).Equal()).And(
-				query.Descend("_RemoteFilename").Constrain(component).Equal());
+				query.Descend("_RemoteFilename").Constrain(component).Equal()).And(
+				query.Descend("_UpdateStatus").Constrain((int)UpdateStatusType.Deleted).Not());
 
 			Db4objects.Db4o.IObjectSet files = query.Execute();
 			if ((files != null) && (files.Count == 1))
@@ -116,7 +120,8 @@ namespace Novell.IceDesktop
 			query.Constrain(typeof(DBFile));
 			query.Descend("_ParentID").Constrain(parentid).Equal().And(
 				query.Descend("_WSID").Constrain(workspaceid).Equal()).And(
-				query.Descend("_Name").Constrain(component).Equal());
+				query.Descend("_Name").Constrain(component).Equal()).And(
+				query.Descend("_UpdateStatus").Constrain((int)UpdateStatusType.Deleted).Not());
 
 			files = query.Execute();
 			if ((files != null) && (files.Count == 1))
@@ -475,7 +480,7 @@ namespace Novell.IceDesktop
 						fileInfo = DBFileToFileInfo(file);
 
 						/* Validate the file size and last modified time */
-						DateTime lastModTime = System.IO.File.GetLastWriteTime(file.LocalPath);
+						DateTime lastModTime = System.IO.File.GetLastWriteTimeUtc(file.LocalPath);
 						if (!lastModTime.Equals(file.ModifiedTime))
 						{
 							try
@@ -1005,6 +1010,7 @@ namespace Novell.IceDesktop
 				}
 				catch
 				{
+					throw;
 				}
 				finally
 				{

@@ -23,6 +23,7 @@ namespace Novell.IceDesktop
 				: "\"" + url.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
 			proc.StartInfo.CreateNoWindow = true;
 			proc.Start();
+			proc.BeginErrorReadLine();
 		}
 	}
 }

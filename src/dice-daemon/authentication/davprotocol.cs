@@ -122,7 +122,7 @@ namespace Novell.IceDesktop
 				DavResource resource = new DavResource();
 				string href = Uri.UnescapeDataString(node.SelectSingleNode("D:href", ns).InnerText);
 				resource.HRef = href.StartsWith(Uri.UriSchemeHttp) ? href
-					: serverUrl + "/" + href.TrimStart('/');
+					: new Uri(serverUrl).GetLeftPart(UriPartial.Authority) + "/" + href.TrimStart('/');
 
 				foreach (XmlNode prop in node.SelectNodes("D:propstat[contains(D:status, ' 200 ')]/D:prop/*", ns)) {
 					string value = prop.InnerText;
@@ -210,7 +210,7 @@ namespace Novell.IceDesktop
 				string folder = string.Empty;
 				for (int i = 0; i < parts.Length - 1; i++) {
 					folder += "/" + Uri.UnescapeDataString(parts[i]);
-					Send("MKCOL", folder + "/");
+					Send("MKCOL", ToUri(path).GetLeftPart(UriPartial.Authority) + folder + "/");
 				}
 			}
 

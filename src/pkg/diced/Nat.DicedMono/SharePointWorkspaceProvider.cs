@@ -1164,8 +1164,17 @@ namespace Novell.IceDesktop
 			// we need this option for local files dragged and dropped that are outside of a workspace
 			bool createDestinationFolders = true;
 
-			HttpStatusCode status = davProtocol.UploadFile(createDestinationFolders, 
-				remoteDestinationFilepath, fileObject.LocalPath, contentType);
+			HttpStatusCode status;
+			try
+			{
+				status = davProtocol.UploadFile(createDestinationFolders, 
+					remoteDestinationFilepath, fileObject.LocalPath, contentType);
+			}
+			catch
+			{
+				fileUpload.SignalAbort();
+				throw;
+			}
 			
 			if(status == HttpStatusCode.OK || status == HttpStatusCode.Created)
 			{
@@ -1176,6 +1185,11 @@ namespace Novell.IceDesktop
 					fileObject._PermaLink = 
 						string.Format("{0}/{1}", this.serverUrl, remoteDestinationFilepath);
 				}
+			}
+			else if((int) status >= 300)
+			{
+				fileUpload.SignalAbort();
+				throw new WebException(string.Format("Upload to {0} failed: {1}", remoteDestinationFilepath, status));
 			}
 			fileUpload.SignalComplete();
 		}

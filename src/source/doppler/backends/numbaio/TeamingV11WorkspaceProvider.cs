@@ -848,8 +848,23 @@ namespace Novell.IceDesktop
 				contentType = "text/plain";
 			}
 
-			davProtocol.UploadFile(true, relativeRemotePath, fileObject.LocalPath,
-									contentType);
+			HttpStatusCode status;
+			try
+			{
+				status = davProtocol.UploadFile(true, relativeRemotePath, fileObject.LocalPath,
+										contentType);
+			}
+			catch
+			{
+				fileUpload.SignalAbort();
+				throw;
+			}
+
+			if ((int) status >= 300)
+			{
+				fileUpload.SignalAbort();
+				throw new WebException(string.Format("Upload to {0} failed: {1}", relativeRemotePath, status));
+			}
 
 			fileUpload.SignalComplete();
 		}

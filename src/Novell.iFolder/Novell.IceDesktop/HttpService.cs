@@ -40,6 +40,7 @@ namespace Novell.IceDesktop
 		{
 			if (listenerThread != null)
 			{
+				running = true;
 				listenerThread.Start();
 			}
 		}

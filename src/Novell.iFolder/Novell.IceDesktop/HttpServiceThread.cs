@@ -22,7 +22,6 @@ namespace Novell.IceDesktop
 				listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
 				listener.Start();
 				httpListener = listener;
-				running = true;
 			}
 			catch (Exception e)
 			{

@@ -117,12 +117,13 @@ namespace Novell.IceDesktop
 			XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
 			ns.AddNamespace("D", "DAV:");
 			List<DavResource> list = new List<DavResource>();
+			string authority = new Uri(serverUrl).GetLeftPart(UriPartial.Authority);
 
 			foreach (XmlNode node in doc.SelectNodes("/D:multistatus/D:response", ns)) {
 				DavResource resource = new DavResource();
 				string href = Uri.UnescapeDataString(node.SelectSingleNode("D:href", ns).InnerText);
 				resource.HRef = href.StartsWith(Uri.UriSchemeHttp) ? href
-					: new Uri(serverUrl).GetLeftPart(UriPartial.Authority) + "/" + href.TrimStart('/');
+					: authority + "/" + href.TrimStart('/');
 
 				foreach (XmlNode prop in node.SelectNodes("D:propstat[contains(D:status, ' 200 ')]/D:prop/*", ns)) {
 					string value = prop.InnerText;
@@ -206,11 +207,12 @@ namespace Novell.IceDesktop
 		public HttpStatusCode UploadFile(bool createFolders, string path, string localFile, string contentType)
 		{
 			if (createFolders) {
-				string[] parts = ToUri(path).AbsolutePath.Trim('/').Split('/');
-				string folder = string.Empty;
+				Uri target = ToUri(path);
+				string[] parts = target.AbsolutePath.Trim('/').Split('/');
+				string folder = target.GetLeftPart(UriPartial.Authority);
 				for (int i = 0; i < parts.Length - 1; i++) {
 					folder += "/" + Uri.UnescapeDataString(parts[i]);
-					Send("MKCOL", ToUri(path).GetLeftPart(UriPartial.Authority) + folder + "/");
+					Send("MKCOL", folder + "/");
 				}
 			}
 

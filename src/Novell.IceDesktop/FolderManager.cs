@@ -374,11 +374,6 @@ namespace Novell.IceDesktop
 
 			try
 			{
-				string filesDirPath = string.Format(
-					System.String.Format("{{0}}{{1}}files",
-										 System.String.Empty),
-					Store.GetInstance().ConfigurationPath,
-					System.IO.Path.DirectorySeparatorChar);
 				Db4objects.Db4o.IObjectSet result = Store.GetInstance().DB.QueryByExample(exemplar);
 				if ((result == null) || (result.Count == 0))
 				{
@@ -391,8 +386,7 @@ namespace Novell.IceDesktop
 				retvalue = new FileInfo(
 					file.ID,
 					file.Name, 
-					String.Format(System.String.Format("{{0}}{{1}}{{2}}",
-						System.String.Empty),
+					string.Format("{0}{1}{2}",
 						Utility.BuildPrefixedRelativePath(workspace, file), 
 						System.IO.Path.DirectorySeparatorChar,
 						file.Name),
@@ -659,8 +653,6 @@ namespace Novell.IceDesktop
 				throw new ArgumentNullException("filePath");
 			}
 
-			List<FileVersion> versions = null;
-
 			try
 			{
 				DBObject component = null;
@@ -773,7 +765,7 @@ namespace Novell.IceDesktop
 				{
 					fileVersion = result[0] as DBFileVersion;
 
-					if (fileVersion._Present == 0)
+					if (fileVersion._Present == (int)FileLocalState.NotPresent)
 					{
 						throw new FileVersionNotAvailableException(fileVersionID);
 					}
@@ -955,12 +947,6 @@ namespace Novell.IceDesktop
 			{
 				Store store = Store.GetInstance();
 
-				/* Get the ice path */
-				string iceStorePath = store.ConfigurationPath.TrimEnd('/');
-
-				string localFilePath = string.Format("{0}{1}{2}",
-					iceStorePath, Path.DirectorySeparatorChar, Utility.localFilesDirectory);
-
 				/* Separate and validate the sections of the path */
 				
 				string[] sections = directoryPath.Trim('/').Split('/');
@@ -1007,10 +993,6 @@ namespace Novell.IceDesktop
 				{
 					in_file = System.IO.File.OpenRead(fileLocalPath);
 					file_size = (ulong)in_file.Length;
-				}
-				catch
-				{
-					throw;
 				}
 				finally
 				{

@@ -1027,7 +1027,7 @@ namespace Novell.IceDesktop
 				throw new ArgumentNullException("dbFile");
 			}
 
-			string locktoken = null;;
+			string locktoken = null;
 			HttpStatusCode httpStatus = davProtocol.LockFile(dbFile.PermaLink,
 				session.Credentials.Domain + "\\" + session.Credentials.UserName,
 				ref locktoken);

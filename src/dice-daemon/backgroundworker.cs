@@ -64,12 +64,9 @@ namespace Novell.IceDesktop
 
 			Store store = Store.GetInstance();
 
-			
-			string localFilesDir = "{0}{1}{2}";
-
 			string configPath = store.ConfigurationPath.TrimEnd(Path.DirectorySeparatorChar);
 			
-			string sourcePath = String.Format(localFilesDir, configPath, Path.DirectorySeparatorChar.ToString(), Utility.localFilesDirectory);
+			string sourcePath = String.Format("{0}{1}{2}", configPath, Path.DirectorySeparatorChar.ToString(), Utility.localFilesDirectory);
 
 			if(!Directory.Exists(sourcePath)) {
 				Directory.CreateDirectory(sourcePath);

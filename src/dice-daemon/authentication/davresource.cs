@@ -122,7 +122,7 @@ namespace Novell.IceDesktop
 	public static string GetMimeType(string fileExtension) {
 		fileExtension = fileExtension.ToLower();
 		if (mimeTypeDictionary.ContainsKey(fileExtension)) {
-			return (string)mimeTypeDictionary[fileExtension];
+			return mimeTypeDictionary[fileExtension];
 		} else {
 			return "text/plain";
 		}

@@ -9,7 +9,7 @@ namespace Novell.IceDesktop
 {
 	public class Store
 	{
-		static IObjectServer observer = null;
+		static IObjectServer server = null;
 		static IObjectContainer db = null;
 		string configpath;
 		
@@ -74,11 +74,11 @@ namespace Novell.IceDesktop
 				
 				Logger.Info("Opening database: {0}", fname);
 				
-				observer = Db4oFactory.OpenServer(fname, 0);
+				server = Db4oFactory.OpenServer(fname, 0);
 				
 				Logger.Info("Opening client instance");
 				
-				db = observer.OpenClient();
+				db = server.OpenClient();
 			}
 			catch (Exception e) {
 				Logger.Error("Exception occurred opening the database");
@@ -89,8 +89,8 @@ namespace Novell.IceDesktop
 					db.Close();
 				}
 				
-				if (observer != null) {
-					observer.Close();
+				if (server != null) {
+					server.Close();
 				}
 				throw;
 			}

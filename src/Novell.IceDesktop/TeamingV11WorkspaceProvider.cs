@@ -136,23 +136,23 @@ namespace Novell.IceDesktop
 			Logger.Debug("found team member: {0}", pb.name);
 			try
 			{
-				TeamingWebServices.User worker = tws.profile_getUser( string.Empty,
+				TeamingWebServices.User profile = tws.profile_getUser( string.Empty,
 																	pb.binderId,
 																	pb.id);
 
-				user._Firstname = worker.firstName;
-				user._Lastname  = worker.lastName;
-				user._Phone		= worker.phone;
+				user._Firstname = profile.firstName;
+				user._Lastname  = profile.lastName;
+				user._Phone		= profile.phone;
 
-				if (!string.IsNullOrEmpty(worker.middleName))
+				if (!string.IsNullOrEmpty(profile.middleName))
 				{
-					user._Fullname = string.Format("{0} {1} {2}", worker.firstName,
-														worker.middleName, worker.lastName);
+					user._Fullname = string.Format("{0} {1} {2}", profile.firstName,
+														profile.middleName, profile.lastName);
 				}
 				else
 				{
-					user._Fullname = string.Format("{0} {1}", worker.firstName,
-														worker.lastName);
+					user._Fullname = string.Format("{0} {1}", profile.firstName,
+														profile.lastName);
 
 				}
 			}

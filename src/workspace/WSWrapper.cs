@@ -243,7 +243,7 @@ namespace Novell.IceDesktop
 				return null;
 			}
 
-			return string.Format ("{0}", newBinderId.ToString ());
+			return newBinderId.ToString ();
 		}
 
 		/// <summary>
@@ -375,11 +375,11 @@ namespace Novell.IceDesktop
 				throw new NotAuthenticatedException ();
 			}
 			
-			long files =
+			long entryId =
 				icecore_addFolderEntry (client, folderID, BaseDefinition.File, fileDocument,
 				                        path);
 
-			return files;
+			return entryId;
 		}
 
 		internal long WSAddEntry (long folderID, string definition, string title,

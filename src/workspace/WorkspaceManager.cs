@@ -95,11 +95,11 @@ namespace Novell.IceDesktop
 			DBWorkspace targetWorkspace = null;
 
 			try {
-				IQuery pbq = Store.GetInstance().DB.Query ();
-				pbq.Constrain(typeof (DBWorkspace));
-				pbq.Descend("_Name").Constrain(workspace).Equal();
-				pbq.Descend("_CreationTime").OrderDescending();
-				var objectSet = pbq.Execute();
+				IQuery query = Store.GetInstance().DB.Query ();
+				query.Constrain(typeof (DBWorkspace));
+				query.Descend("_Name").Constrain(workspace).Equal();
+				query.Descend("_CreationTime").OrderDescending();
+				var objectSet = query.Execute();
 				if (objectSet != null && objectSet.Count > 0)
 					targetWorkspace = (objectSet[0] as DBWorkspace);
 			}

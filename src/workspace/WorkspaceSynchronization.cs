@@ -347,7 +347,7 @@ namespace Novell.IceDesktop
 
 					if (fileVersionList == null || fileVersionList.Count == 0) {
 						Logger.Debug ("Persisting new file version object");
-						version._Present = 0;
+						version._Present = (int) FileLocalState.NotPresent;
 						version._SyncID = syncEvent.ID;
 						store.DB.Store (version);
 					}

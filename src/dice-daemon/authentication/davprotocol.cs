@@ -99,7 +99,7 @@ namespace Novell.IceDesktop
 			HttpStatusCode status = Send("PROPFIND", url, "text/xml; charset=utf-8",
 				Encoding.UTF8.GetBytes(body.ToString()), headers, out response);
 			try {
-				if ((int) status != 207) {
+				if (status != HttpStatusCode.MultiStatus) {
 					return status;
 				}
 				XmlDocument doc = new XmlDocument();

@@ -553,7 +553,6 @@ namespace Novell.IceDesktop
 			
 			XmlDocument doc = new XmlDocument();
 			XmlElement view = doc.CreateElement("ViewFields");
-			XmlElement contains = doc.CreateElement("Contains");
 
 			if(string.IsNullOrEmpty(timestamp))
 			{

@@ -14,7 +14,7 @@ namespace Novell.IceDesktop
 		string configpath;
 		
 		// locker
-		static readonly string locker = "lcked";
+		static readonly object locker = new object();
 		
 		// instance
 		static Store instance = null;

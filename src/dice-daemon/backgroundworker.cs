@@ -9,7 +9,7 @@ namespace Novell.IceDesktop
         public class BackgroundWorker
         {
 		static BackgroundWorker instance = null;
-		static readonly string locker = "lckr";
+		static readonly object locker = new object();
 
 		bool running;
 		bool shutdown;

@@ -7,10 +7,7 @@ namespace Novell.IceDesktop
 	public delegate void DisconnectedHandler ();
 	public delegate void ShutdownEventHandler ();
 	public delegate void FileDownloadCompleteHandler (string filePath);
-}
 
-namespace Novell.IceDesktop
-{
 	// The D-Bus interface exported at /Novell/ICEDesktop/Daemon
 	[DBus.Interface("Novell.ICEDesktop.Daemon")]
 	public interface IDaemon

@@ -559,7 +559,7 @@ namespace Novell.IceDesktop
 			MainClass.running = false;
 		}
 
-		// Nfy that syncing needs to happen as soon as possible
+		// Notify that syncing needs to happen as soon as possible
 		public void SyncNow()
 		{
 			Logger.Debug("SyncNow () called");

@@ -158,7 +158,10 @@ namespace Novell.IceDesktop
 
 			try
 			{
-				ws = workspaceCache[workspaceid];
+				lock(workspaceCache)
+				{
+					ws = workspaceCache[workspaceid];
+				}
 			}
 			catch{}
             

@@ -47,7 +47,10 @@ namespace Novell.IceDesktop
 						ws._Members.Add(user.ID);
 					}
 
-					workspaceCache[id] = ws;
+					lock(workspaceCache)
+					{
+						workspaceCache[id] = ws;
+					}
 					workspaces.Add(ws);
 				}
 			}

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Threading;
 
 using Db4objects.Db4o;
 using NUnit.Framework;
@@ -23,6 +25,26 @@ namespace Dice.Tests
 
 			RunDice("--stop");
 			Assert.IsTrue(DaemonProcess.WaitForExit(10000), "the daemon did not exit");
+
+			ProcessStartInfo info = new ProcessStartInfo("mono", Path.Combine(BuildDir, "dice.exe") + " --stop --sync-interval x");
+			info.UseShellExecute = false;
+			info.RedirectStandardError = true;
+			StringAssert.Contains("--sync-interval takes a number of seconds", Process.Start(info).StandardError.ReadToEnd());
+		}
+
+		[Test]
+		public void RunsTheWorkerAndItsFeedAgainAfterAStop()
+		{
+			BackgroundWorker worker = BackgroundWorker.GetInstance();
+			for (int run = 0; run < 2; run++) {
+				worker.Start(1);
+				WaitFor(delegate { return worker.Running; }, "the worker to run");
+				Thread.Sleep(1500);
+				Assert.IsTrue(worker.Running, "the worker stopped by itself");
+				StringAssert.StartsWith("<channel>", new WebClient().DownloadString("http://127.0.0.1:8808/"));
+				worker.Stop();
+				WaitFor(delegate { return !worker.Running; }, "the worker to stop");
+			}
 		}
 
 		[Test]

@@ -122,12 +122,15 @@ namespace Dice.Tests
 			Assert.AreEqual(12, updated.Size);
 			Assert.AreEqual(Utility.SecondsSinceUnixEpoch(File.GetLastWriteTimeUtc(created.LocalPath)), updated.LastModifiedTime);
 			AssertDBusError("FileExistsException", delegate { Daemon.CreateLocalFile("/ws/docs/new.txt"); });
+			AssertDBusError("file name not found", delegate { Daemon.CreateLocalFile("/ws/docs/"); });
+			AssertDBusError("file name not found", delegate { Daemon.DeleteLocalFile("/ws/docs/"); });
 
 			Daemon.DeleteLocalFile("/ws/docs/new.txt");
 			Assert.IsFalse(File.Exists(created.LocalPath));
 			Assert.AreEqual(2, Daemon.EnumerateFiles("/ws/docs").Length);
 			FileInfo again = Daemon.CreateLocalFile("/ws/docs/new.txt");
 			Assert.AreEqual(again.ID, Daemon.GetFileByPath("/ws/docs/new.txt").ID);
+			Assert.AreEqual("audio/x-wav", Daemon.CreateLocalFile("/ws/docs/note.wav").MimeType);
 		}
 
 		[Test]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 
+using Db4objects.Db4o;
 using NUnit.Framework;
 
 using Evolution;
@@ -46,7 +47,7 @@ namespace Dice.Tests
 		}
 
 		[Test]
-		public void AbortsAnUploadThatFails()
+		public void UploadsAFileAndAbortsAnUploadThatFails()
 		{
 			DBFile upload = new DBFile();
 			upload._Name = upload._RemoteFilename = "taken.txt";
@@ -64,6 +65,11 @@ namespace Dice.Tests
 			Directory.CreateDirectory(Path.Combine(server.Root, "Team/Docs/taken.txt"));
 			Assert.Catch(delegate { provider.UploadFile(upload, transfer); }, "a folder of that name is on the server");
 			Assert.AreEqual("aborted", outcome);
+
+			Directory.Delete(Path.Combine(server.Root, "Team/Docs/taken.txt"));
+			provider.UploadFile(upload, transfer);
+			Assert.AreEqual("completed", outcome);
+			Assert.AreEqual(server.Url + "/SiteDirectory/Team/Docs/taken.txt", upload.PermaLink);
 		}
 
 		[Test]
@@ -82,6 +88,7 @@ namespace Dice.Tests
 
 			DBFolder docs = provider.GetFolders(sites[0].ID, sites[0].ID, 10)[0];
 			DBFile file = ((List<DBFile>) provider.GetFiles(sites[0].ID, sites[0].ID, 10))[0];
+			Assert.Throws<FolderNotFoundException>(delegate { provider.GetFiles(sites[0].ID, "not-cached", 10); });
 			Assert.AreEqual("top.txt", file.Name);
 			Assert.AreEqual("Docs", docs.Name);
 
@@ -155,6 +162,44 @@ namespace Dice.Tests
 			Assert.AreEqual(0x81020016, deleted[1]);
 			changes = Daemon.GetCalendarItemChanges("", site, calendar, changes.timestamp);
 			Assert.AreEqual(new string[] { id }, changes.ids);
+		}
+
+		static int Syncs()
+		{
+			try {
+				return new System.Net.WebClient().DownloadString("http://127.0.0.1:8808/").Split(new string[] { "<title>Sync</title>" }, StringSplitOptions.None).Length - 1;
+			}
+			catch (System.Net.WebException) {
+				return 0;
+			}
+		}
+
+		[Test]
+		public void SyncUpdatesAVersionsLinkAndCountsTheVersionsItCannotGet()
+		{
+			using (StandInServer own = new StandInServer(Path.Combine(DataHome, "server"), true)) {
+				own.Put("Team/a.txt", "v1");
+				new DavProtocol(own.Url, "alice", "secret").UploadFile(false, "/SiteDirectory/Team/a.txt", own.Put("../upload.txt", "v2"), "text/plain");
+				StartDaemon("--host", own.Url, "--username", "alice", "--password", "secret");
+				WaitFor(delegate { return Syncs() == 1; }, "the first sync");
+				StopDaemon();
+
+				// the server has since changed the version's link
+				IObjectContainer db = Db4oFactory.OpenFile(Path.Combine(ConfigPath, "dice.yap"));
+				foreach (DBFileVersion version in db.Query<DBFileVersion>()) {
+					version._PermaLink += "?old";
+					db.Store(version);
+				}
+				db.Close();
+				StartDaemon("--host", own.Url, "--username", "alice", "--password", "secret");
+				WaitFor(delegate { return Syncs() == 2; }, "the second sync");
+				Assert.AreEqual(1, Daemon.GetFileVersionsByPath("/Team/a.txt").Length);
+
+				own.Dispose();
+				RunDice("--sync-now");
+				WaitFor(delegate { return Syncs() == 3; }, "the sync without the server");
+				StringAssert.Contains("Failed getting the versions of a.txt", new System.Net.WebClient().DownloadString("http://127.0.0.1:8808/"));
+			}
 		}
 
 		[Test]

@@ -70,6 +70,7 @@ namespace Dice.Tests
 			DBUser alice = ((List<DBUser>) users).Find(delegate(DBUser u) { return u.Username == "alice"; });
 			Assert.AreEqual("Alice Smith", alice.Fullname);
 			Assert.AreEqual("555-1234", alice.PrimaryPhone);
+			Assert.AreEqual(1, provider.GetUsers(1).Count);
 		}
 
 		[Test]

@@ -18,6 +18,7 @@ namespace Novell.IceDesktop
 			_TargetID = dbWorkspace.ID;
 			_CreatorUserID = dbWorkspace.CreatorID;
 			
+			_WSID = dbWorkspace.ID;
 			_Name = dbWorkspace.Name;
 			
 			_Reason = reason;

@@ -248,7 +248,7 @@ namespace Novell.IceDesktop
 			}
 
 			string fileName = System.IO.Path.GetFileName(filePath);
-			if (fileName == null)
+			if (string.IsNullOrEmpty(fileName))
 			{
 				throw new ArgumentException("ArgumentException: file name not found");
 			}
@@ -523,6 +523,11 @@ namespace Novell.IceDesktop
 			{
 				Logger.Error(e.Message);
 				Logger.Error(e.StackTrace);
+				/* An unknown workspace is a path that does not exist, below */
+				if (!(e is WorkspaceNotFoundException))
+				{
+					throw e;
+				}
 			}
 
 			/* Check if the path does not exist */
@@ -931,7 +936,7 @@ namespace Novell.IceDesktop
 			}
 
 			string fileName = System.IO.Path.GetFileName(filePath);
-			if (fileName == null)
+			if (string.IsNullOrEmpty(fileName))
 			{
 				throw new ArgumentException("ArgumentException: file name not found");
 			}

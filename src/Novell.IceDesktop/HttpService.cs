@@ -52,6 +52,8 @@ namespace Novell.IceDesktop
 			{
 				httpListener.Stop();
 			}
+			// a thread runs once: the next Start runs a new one
+			listenerThread = new Thread(new ThreadStart(HttpServerThread));
 		}
 	}
 }

@@ -15,7 +15,7 @@ public enum ProviderCapabilities
 	SupportsFolderDeletion = 8,
 	SupportsFileLocks = 16,
 	SupportsTasks = 1048576,
-	SupportsCalendaring = 1048576,
+	SupportsCalendaring = 2097152,
 	CanAuthenticate = 32,
 	CanDownloadFile = 64,
 	CanUploadFile = 128

@@ -85,6 +85,7 @@ namespace Novell.IceDesktop
 			catch(Exception e)
 			{
 				Logger.Debug("{0}", e);
+				throw e;
 			}
 
 			return relpath;
@@ -478,6 +479,10 @@ namespace Novell.IceDesktop
 				Logger.Error(ex.StackTrace);
 				fileDownload.SignalAbort();
 			}
+			finally
+			{
+				downloadWS.Dispose();
+			}
 		}
 
 		public void DownloadFileVersion(DBFileVersion fileVersionObject, FileDownload fileDownload)
@@ -540,6 +545,10 @@ namespace Novell.IceDesktop
 				Logger.Error(ex.Message);
 				Logger.Error(ex.StackTrace);
 				fileDownload.SignalAbort();
+			}
+			finally
+			{
+				downloadWS.Dispose();
 			}
 		}
 
@@ -1185,7 +1194,7 @@ namespace Novell.IceDesktop
 					//need to fill in the permalink
 					Logger.Debug("updating the permalink");
 					fileObject._PermaLink = 
-						string.Format("{0}/{1}", this.serverUrl, remoteDestinationFilepath);
+						string.Format("{0}{1}", this.serverUrl.TrimEnd(new char[] {'/'}), remoteDestinationFilepath);
 				}
 			}
 			else if((int) status >= 300)

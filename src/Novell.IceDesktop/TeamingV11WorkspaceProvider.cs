@@ -213,8 +213,8 @@ namespace Novell.IceDesktop
 			if (password == null)
 				throw new ArgumentNullException("password");
 
-			if ( (!serverurl.StartsWith(Uri.UriSchemeHttp)) &&
-				(!serverurl.StartsWith(Uri.UriSchemeHttps)) )
+			if ( (!serverurl.StartsWith(Uri.UriSchemeHttp + Uri.SchemeDelimiter)) &&
+				(!serverurl.StartsWith(Uri.UriSchemeHttps + Uri.SchemeDelimiter)) )
 			{
 				serverurl = string.Format("https://{0}", serverurl);
 			}
@@ -326,6 +326,10 @@ namespace Novell.IceDesktop
 				Logger.Error(e.Message);
 				Logger.Error(e.StackTrace);
 				fileDownload.SignalAbort();
+			}
+			finally
+			{
+				wc.Dispose();
 			}
 		}
 
@@ -678,7 +682,7 @@ namespace Novell.IceDesktop
 			try
 			{
 				TeamingWebServices.PrincipalCollection plist =
-					tws.profile_getPrincipals(string.Empty, 0, int.MaxValue);
+					tws.profile_getPrincipals(string.Empty, 0, maxReturned);
 
 				foreach(TeamingWebServices.PrincipalBrief pb in plist.entries)
 				{
@@ -743,8 +747,10 @@ namespace Novell.IceDesktop
 							}
 
 						}
-						catch
+						catch(Exception e)
 						{
+							Logger.Error("Failed getting the members of team {0}", dw.Name);
+							throw e;
 						}
 
 						workspaces.Add(dw);

@@ -152,6 +152,7 @@ namespace Novell.IceDesktop
 				{
 					if(backgroundThread == null)
 					{
+						shutdown = false;
 						backgroundThread = new Thread(new ThreadStart(BackgroundWorkerThread));
 						backgroundThread.IsBackground = true;
 						backgroundThread.Start();

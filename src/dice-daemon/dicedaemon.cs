@@ -78,7 +78,9 @@ namespace Novell.IceDesktop
 					try {
 						options.SyncInterval = int.Parse(args[++i]);
 					}
-					catch { }
+					catch {
+						Logger.Error("--sync-interval takes a number of seconds; the default interval is kept");
+					}
 				}
 				else if(String.Compare(str, "sync-now", true) == 0) {
 					options.SyncNow = true;

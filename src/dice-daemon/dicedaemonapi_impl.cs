@@ -224,7 +224,7 @@ namespace Novell.IceDesktop
 
 			string fileName = Path.GetFileName(filePath);
 
-			if(fileName == null)
+			if(string.IsNullOrEmpty(fileName))
 			{
 				throw new ArgumentException ("ArgumentException: file name not found");
 			}

@@ -52,6 +52,7 @@ namespace Novell.IceDesktop
 			if (workspaceNotFound)
 			{
 				workspace = new DBWorkspace (workspaceid, name, Utility.GetCurrentUserID ());
+				workspace._PermaLink = url;
 
 				Store store = Store.GetInstance ();
 				store.DB.Store (workspace);
@@ -106,6 +107,7 @@ namespace Novell.IceDesktop
 			catch(Exception e) {
 				Logger.Error(e.Message);
 				Logger.Error(e.StackTrace);
+				throw e;
 			}
 
 			if (targetWorkspace == null)

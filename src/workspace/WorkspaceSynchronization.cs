@@ -221,6 +221,7 @@ namespace Novell.IceDesktop
 				Logger.Debug("CompareUsers - Exception");
 				Logger.Debug(e.Message);
 				Logger.Debug(e.StackTrace);
+				throw;
 			}
 
 			return somethingChanged;
@@ -340,7 +341,6 @@ namespace Novell.IceDesktop
 					dbFileVersionTemplate._WSID = version.WorkspaceID;
 					dbFileVersionTemplate._ParentID = version.ParentID;
 					dbFileVersionTemplate._VersionNumber = version.VersionNumber;
-					dbFileVersionTemplate._PermaLink = version.PermaLink;
 
 					var fileVersionList =
 						store.DB.QueryByExample (dbFileVersionTemplate);
@@ -360,7 +360,9 @@ namespace Novell.IceDesktop
 						store.DB.Store (dbFileVersion);
 					}
 				}
-			} catch {
+			} catch (NoFileVersionsException) {
+			} catch (Exception e) {
+				SyncError (syncEvent, string.Format ("Failed getting the versions of {0}", parentFile.Name), e);
 			}
 		}
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Security;
@@ -150,7 +151,8 @@ namespace Dice.StandIn
 				return members;
 			case "profile_getPrincipals":
 				PrincipalCollection all = new PrincipalCollection();
-				all.entries = Principals();
+				all.entries = Principals().Skip(int.Parse(Param(call, "firstRecord")))
+					.Take(int.Parse(Param(call, "maxRecords"))).ToArray();
 				return all;
 			case "profile_getUser":
 				foreach (UserEntry u in users.Values) {

@@ -85,7 +85,7 @@ namespace Novell.IceDesktop
 		"mpeg",			"video/mpeg",
 		"mpg",			"video/mpeg",
 		"mpe",			"video/mpeg",
-		"wav",			"video/x-wav",
+		"wav",			"audio/x-wav",
 		"aac",			"audio/x-aac",
 		"mp3",			"audio/x-mp3",
 		"wma",			"audio/x-ms-wma",

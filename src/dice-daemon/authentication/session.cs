@@ -40,7 +40,7 @@ namespace Novell.IceDesktop
 					continue;
 				}
 
-				if (!host.StartsWith(Uri.UriSchemeHttp)) {
+				if (!host.StartsWith(Uri.UriSchemeHttp + Uri.SchemeDelimiter) && !host.StartsWith(Uri.UriSchemeHttps + Uri.SchemeDelimiter)) {
 					host = "https://" + host;
 				}
 				Session session = new Session(provider, new Uri(host),

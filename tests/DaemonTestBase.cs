@@ -101,6 +101,12 @@ namespace Dice.Tests
 			Assert.Fail("the daemon did not start");
 		}
 
+		// the daemon's events feed
+		protected static string Feed()
+		{
+			return new System.Net.WebClient().DownloadString("http://127.0.0.1:8808/");
+		}
+
 		protected static void WaitFor(Func<bool> condition, string what)
 		{
 			for (int i = 0; i < 300; i++) {

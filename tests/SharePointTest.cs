@@ -167,7 +167,7 @@ namespace Dice.Tests
 		static int Syncs()
 		{
 			try {
-				return new System.Net.WebClient().DownloadString("http://127.0.0.1:8808/").Split(new string[] { "<title>Sync</title>" }, StringSplitOptions.None).Length - 1;
+				return Feed().Split(new string[] { "<title>Sync</title>" }, StringSplitOptions.None).Length - 1;
 			}
 			catch (System.Net.WebException) {
 				return 0;
@@ -198,7 +198,7 @@ namespace Dice.Tests
 				own.Dispose();
 				RunDice("--sync-now");
 				WaitFor(delegate { return Syncs() == 3; }, "the sync without the server");
-				StringAssert.Contains("Failed getting the versions of a.txt", new System.Net.WebClient().DownloadString("http://127.0.0.1:8808/"));
+				StringAssert.Contains("Failed getting the versions of a.txt", Feed());
 			}
 		}
 

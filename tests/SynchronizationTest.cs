@@ -51,11 +51,6 @@ namespace Dice.Tests
 			return local;
 		}
 
-		string Feed()
-		{
-			return new WebClient().DownloadString("http://127.0.0.1:8808/");
-		}
-
 		[Test]
 		public void PullsTheTeamOnSignInAndServerChangesOnSyncNow()
 		{
